@@ -139,8 +139,9 @@ namespace AppServer
             RequireUser();
             lock (Providers)
             {
-                if (!Providers.ContainsKey(ProviderName ?? "")) Providers[ProviderName ?? ""] = new List<string>();
-                Records(ProviderName).Add(Convert.ToString(Delta));
+                List<string> records;
+                if (!Providers.TryGetValue(ProviderName ?? "", out records)) Providers[ProviderName ?? ""] = records = new List<string>();
+                records.Add(Convert.ToString(Delta));
             }
             ErrorCount = 0;
             return null;

@@ -167,8 +167,9 @@ namespace KNmPrdjuBD.Tests
             Assert.Equal("Login refused: no user given", refused.Message);
         }
 
-        /// <summary>Mono's channel fails once with a CommunicationException when the service goes
-        /// away, so each case of a lost connection gets a channel of its own.</summary>
+        /// <summary>Under Mono, only the first call on a channel whose service went away fails as a
+        /// lost connection (a TimeoutException); later ones fail with an IOException. So each case
+        /// of a lost connection gets a channel of its own.</summary>
         void ConnectThenLose()
         {
             Restart();
@@ -179,7 +180,7 @@ namespace KNmPrdjuBD.Tests
 
         void Restart()
         {
-            host.Close(TimeSpan.FromSeconds(2));
+            host.Abort();
             host = AppService.Start(port);
         }
     }
