@@ -554,8 +554,9 @@ namespace KNmPrdjuBD
         }
 
         /// <summary>
-        /// Any retry repeats the SQL on a new session. If the first attempt reached the server
-        /// before the connection dropped, the statement may run twice.
+        /// A lost connection or timeout reconnects and logs in again, but the SQL is not sent again,
+        /// because the first attempt may already have run on the server; the caller gets a
+        /// COMException instead.
         /// </summary>
         public Int32 EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -571,21 +572,15 @@ namespace KNmPrdjuBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                ArrIN = (object[])pDataIN;
-                result = com.EjecutarSQL(ArrIN, out ArrOUT, out pStError);
-                pDataOUT = ArrOUT;
-                return result;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                ArrIN = (object[])pDataIN;
-                result = com.EjecutarSQL(ArrIN, out ArrOUT, out pStError);
-                pDataOUT = ArrOUT;
-                return result;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -631,7 +626,7 @@ namespace KNmPrdjuBD
 
         /// <summary>
         /// This is a read-only progress query, which is retried after a reconnect just like
-        /// EjecutarSQL.
+        /// AS_GetRecords.
         /// </summary>
         public Int32 Progreso(object pDataIn, out object pDataOut, out string pStError)
         {

@@ -151,6 +151,7 @@ namespace KNmPrdjuBD.Tests
             Assert.Equal("ana", again[0]);
             Assert.NotEqual(first[1], again[1]);
             Restart();
+            Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "DELETE FROM T" }, out output, out error));
             Assert.Equal(0, server.EjecutarSQL(new object[] { "DELETE FROM T" }, out output, out error));
             Restart();
             Assert.Equal(50, server.Progreso(new object[] { "payroll" }, out output, out error));
