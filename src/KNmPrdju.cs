@@ -75,9 +75,11 @@ namespace KNmPrdjuBD
 
         #region AppServer
         /// <summary>
-        /// Only one retry is made. A second communication failure or timeout inside the catch block
-        /// is not caught here and reaches the caller as it is. Fault messages pass through
-        /// unchanged, while other errors get the exception type name added in front.
+        /// A lost connection or timeout reconnects and logs in again, but the delta is not sent
+        /// again, because the server may already have applied it; the caller gets a COMException
+        /// instead. A failure during the reconnect is not caught here and reaches the caller as it
+        /// is. Fault messages pass through unchanged, while other errors get the exception type
+        /// name added in front.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -99,31 +101,15 @@ namespace KNmPrdjuBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return result;
-                }
+                throw new COMException(ex.GetType().FullName + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return result;
-                }
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {

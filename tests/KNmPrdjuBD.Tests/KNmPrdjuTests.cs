@@ -155,6 +155,9 @@ namespace KNmPrdjuBD.Tests
             Assert.Equal(0, server.EjecutarSQL(new object[] { "DELETE FROM T" }, out output, out error));
             Restart();
             Assert.Equal(50, server.Progreso(new object[] { "payroll" }, out output, out error));
+            Restart();
+            Assert.Throws<COMException>(() => server.AS_ApplyUpdates("reconnect", "2;Luis", 0, out count, ref owner));
+            Assert.Equal("1;Ana", server.AS_GetRecords("reconnect", -1, out count, 0, null, ref parameters, ref owner));
         }
 
         [Fact]
