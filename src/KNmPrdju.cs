@@ -50,9 +50,8 @@ namespace KNmPrdjuBD
 
         /// <summary>
         /// Rebuilds the channel and repeats the last login. A result of 1 from ProgramLogin is
-        /// treated as a login failure and raised with the service's error text. A connection
-        /// failure during this login returns 0, which is not treated as a failure, so the retry
-        /// that follows runs on the new channel anyway.
+        /// treated as a login failure and raised with its error text; a connection failure during
+        /// this login returns 1 too, so no retry follows on a session that is not logged in.
         /// </summary>
         void InicializaServer()
         {
@@ -339,8 +338,7 @@ namespace KNmPrdjuBD
 
         /// <summary>
         /// This method does not log in again on failure. A communication error or timeout returns
-        /// 0, sets the output to 0 and puts the message in p_txtError. Callers must check
-        /// p_txtError, because 0 does not always mean success.
+        /// 1, as a refused login does, sets the output to 0 and puts the message in p_txtError.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -363,13 +361,13 @@ namespace KNmPrdjuBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -575,8 +573,7 @@ namespace KNmPrdjuBD
         }
 
         /// <summary>
-        /// Errors here are not retried. A lost connection returns 0 with the message in pStError,
-        /// the same way ProgramLogin does.
+        /// Errors here are not retried. A lost connection returns 0 with the message in pStError.
         /// </summary>
         public Int32 Procesar(object pDataIn, out object pDataOut, out string pStError)
         {

@@ -126,7 +126,7 @@ namespace KNmPrdjuBD.Tests
             Assert.Equal("No user has logged in to this session", fault.Message);
 
             host.Abort();
-            Assert.Equal(0, server.ProgramLogin(new object[] { "ana", "secret" }, out output, out error));
+            Assert.Equal(1, server.ProgramLogin(new object[] { "ana", "secret" }, out output, out error));
             Assert.False(string.IsNullOrEmpty(error));
             ConnectThenLose();
             Assert.Equal(0, server.Procesar(new object[] { "payroll" }, out output, out error));
