@@ -140,9 +140,8 @@ namespace KNmPrdjuBD
             try
             {
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref a_Params, ref OwnerData);
-                // Params is reset to an empty string after a successful call. The array the
-                // service returns in a_Params is never copied back to the caller.
-                Params = "";
+                // The array the service returns in a_Params is handed back to the caller in Params.
+                Params = a_Params;
                 return result;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -153,14 +152,14 @@ namespace KNmPrdjuBD
             {
                 InicializaServer();
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref a_Params, ref OwnerData);
-                Params = "";
+                Params = a_Params;
                 return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
                 object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref a_Params, ref OwnerData);
-                Params = "";
+                Params = a_Params;
                 return result;
             }
             catch (Exception ex)

@@ -66,7 +66,7 @@ namespace KNmPrdjuBD.Tests
             object parameters = DBNull.Value; int count;
             Assert.Equal("1;Ana\n2;Luis", server.AS_GetRecords("clients", -1, out count, 0, null, ref parameters, ref owner));
             Assert.Equal(2, count);
-            Assert.Equal("", parameters);
+            Assert.Equal(new object[] { "" }, (object[])parameters);
 
             Assert.Contains("clients", ((string)server.AS_GetProviderNames()).Split('\n'));
             Assert.Equal(2, server.AS_GetParams("clients", ref owner));
