@@ -68,6 +68,8 @@ namespace KNmPrdjuBD
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
+            // The channel being replaced is aborted, so that reconnects leave no connection open.
+            if (com != null) ((IClientChannel)com).Abort();
             // Only the Channel is kept. The wrapper that produced it is not stored.
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServiceContract>(valueA, valueB).Channel;
         }
