@@ -15,7 +15,7 @@ namespace KNmPrdjuBD
         /// Changing the order of these members changes the vtable layout that existing COM clients
         /// rely on.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         Int32 ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         Int32 Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

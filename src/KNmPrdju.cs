@@ -42,8 +42,8 @@ namespace KNmPrdjuBD
         /// These two values are kept so that a reconnect rebuilds the channel with the same
         /// arguments the caller first supplied.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         public KNmPrdju()
         {
         }
@@ -55,7 +55,7 @@ namespace KNmPrdjuBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // If ProgramLogin has never been called, g_data_in is null and the login runs with a
             // null array.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -64,14 +64,14 @@ namespace KNmPrdjuBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_host = host;
+            this.g_port = port;
             // The channel being replaced is aborted, so that reconnects leave no connection open.
             if (com != null) ((IClientChannel)com).Abort();
             // Only the Channel is kept. The wrapper that produced it is not stored.
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServiceContract>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServiceContract>(host, port).Channel;
         }
 
         #region AppServer
