@@ -413,8 +413,7 @@ namespace KNmPrdjuBD
         {
             try
             {
-                DateTime result = com.BuscarFechaServidor();
-                return result;
+                return com.BuscarFechaServidor();
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -492,8 +491,7 @@ namespace KNmPrdjuBD
             try
             {
                 object[] ArrIN = (object[])pDataIN;
-                Int32 result = com.GenerarRMT(ArrIN);
-                return result;
+                return com.GenerarRMT(ArrIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
