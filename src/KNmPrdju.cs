@@ -128,9 +128,7 @@ namespace KNmPrdjuBD
             if (CommandText == null) CommandText = "";
             if (Params is DBNull) Params = "";
             object[] a_Params;
-            // The DBNull test is always true here, since DBNull was already replaced on the line
-            // above.
-            if (!(Params is DBNull) && Params is object[])
+            if (Params is object[])
             {
                 a_Params = (object[])Params;
             }
