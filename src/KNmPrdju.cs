@@ -541,11 +541,11 @@ namespace KNmPrdjuBD
         /// </summary>
         public Int32 EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] ArrIN; object[] ArrOUT; Int32 result;
             try
             {
-                ArrIN = (object[])pDataIN;
-                result = com.EjecutarSQL(ArrIN, out ArrOUT, out pStError);
+                object[] ArrIN = (object[])pDataIN;
+                object[] ArrOUT;
+                Int32 result = com.EjecutarSQL(ArrIN, out ArrOUT, out pStError);
                 pDataOUT = ArrOUT;
                 return result;
             }
